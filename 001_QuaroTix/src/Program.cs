@@ -1,13 +1,10 @@
 using System;
 using System.Windows.Forms;
 using System.Data;
-using ZENTEFEN_Info_Lib.Configuration;
-using ZENTEFEN_Info_Lib.Data;
-using ZENTEFEN_Info_Lib;
 using System.Net;
+using System.Text;
 using System.Xml.Serialization;
 using System.Collections.Specialized;
-using ZENTEFEN_Info_Lib.Session;
 namespace QuaroTix
 {
   internal static class Program

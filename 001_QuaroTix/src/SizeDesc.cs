@@ -1,9 +1,5 @@
 using System.Windows.Forms;
-using ZENTEFEN_Info_Lib;
 using ZENTEFEN.WIN;
-using ZENTEFEN_Info_Lib.Display;
-using iTextSharp.text;
-using ZENTEFEN_Info_Lib.Configuration;
 using System.Security.AccessControl;
 
 namespace QuaroTix
