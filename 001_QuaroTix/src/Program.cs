@@ -18,15 +18,15 @@ namespace QuaroTix
       }
       /// <summary>
       /// Posts one usage record with the program name, the value passed in and the licence code.
-      /// Any failure in the upload is only written to the console.
+      /// Any failure, in reading the licence or in the upload, is only written to the console.
       /// </summary>
       public void send()
       {
         // statistica
         string farmacia = data;
-        string codice_farmacia=ZENTEFEN.WIN.LicenseData.Load().CodeToSend;
         try
         {
+          string codice_farmacia=ZENTEFEN.WIN.LicenseData.Load().CodeToSend;
           WebClient req = new WebClient();
           NameValueCollection post=new NameValueCollection();
           post.Add("program", "ZENTEFENInfo");

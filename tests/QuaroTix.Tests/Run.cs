@@ -60,10 +60,10 @@ namespace QuaroTix.Tests
     /// <summary>
     /// The next line that starts with the prefix; lines before it are skipped.
     /// </summary>
-    public string WaitFor(string prefix)
+    public string WaitFor(string prefix, int seconds = 30)
     {
       string line;
-      while (lines.TryTake(out line, TimeSpan.FromSeconds(30)))
+      while (lines.TryTake(out line, TimeSpan.FromSeconds(seconds)))
       {
         if (line.StartsWith(prefix))
         {
