@@ -48,12 +48,12 @@ namespace QuaroTix
             CfgFileV2 = Cfg_file_std + multivideo;
         }
 
-        public InfoPointViewCfg(bool ic, bool lg, bool cb, string dd,string multivideo)
+        public InfoPointViewCfg(bool inputCeliaci, bool inputCodice, bool checkImmagini, string defaultDir,string multivideo)
         {            
-            InputCeliaci = ic;
-            InputCodice = lg;
-            CheckImmagini = cb;
-            DefaultDir = dd;
+            InputCeliaci = inputCeliaci;
+            InputCodice = inputCodice;
+            CheckImmagini = checkImmagini;
+            DefaultDir = defaultDir;
             CfgFileV2 = Cfg_file_std + multivideo;
             Multivideo = multivideo;
         }
@@ -76,8 +76,8 @@ namespace QuaroTix
             // A missing file returns null rather than defaults, so callers must handle null.
             if (File.Exists(Cfg_file_std + multivideo))
             {
-                BinaryReader bw = new BinaryReader(File.Open(Cfg_file_std + multivideo, FileMode.Open));
-                GZipStream zipStream = new GZipStream(bw.BaseStream, CompressionMode.Decompress);
+                BinaryReader br = new BinaryReader(File.Open(Cfg_file_std + multivideo, FileMode.Open));
+                GZipStream zipStream = new GZipStream(br.BaseStream, CompressionMode.Decompress);
                 XmlSerializer mySerializer = new XmlSerializer(typeof(InfoPointViewCfg));
 
                 // Any deserialization failure, including a corrupt or non-gzip file, is swallowed
@@ -92,7 +92,7 @@ namespace QuaroTix
                 }
 
                 zipStream.Close();
-                bw.Close();
+                br.Close();
             }
 
             return cfg;
