@@ -176,8 +176,8 @@ namespace QuaroTix {
          try {
           // The license code is optional in the report; failing to read it does not stop the
           // upload.
-          ZENTEFEN.WIN.LicenseData lidc = ZENTEFEN.WIN.LicenseData.Load(TipoControlloChiave.lettura);
-          reqparm.Add("codice_farmacia", lidc.CodeToSend);         
+          ZENTEFEN.WIN.LicenseData licenseData = ZENTEFEN.WIN.LicenseData.Load(TipoControlloChiave.lettura);
+          reqparm.Add("codice_farmacia", licenseData.CodeToSend);         
 
          } catch {
          }
@@ -226,8 +226,8 @@ namespace QuaroTix {
            }
          }
         try {
-          ZENTEFEN.WIN.LicenseData lidc = ZENTEFEN.WIN.LicenseData.Load(TipoControlloChiave.lettura);
-          reqparm.Add("codice_farmacia", lidc.CodeToSend);
+          ZENTEFEN.WIN.LicenseData licenseData = ZENTEFEN.WIN.LicenseData.Load(TipoControlloChiave.lettura);
+          reqparm.Add("codice_farmacia", licenseData.CodeToSend);
 
         } catch {
         }
