@@ -11,10 +11,10 @@ namespace QuaroTix
   {
     class send_data
     {
-      string data;
-      public send_data(string data)
+      string farmacia;
+      public send_data(string farmacia)
       {
-        this.data = data;
+        this.farmacia = farmacia;
       }
       /// <summary>
       /// Posts one usage record with the program name, the value passed in and the licence code.
@@ -23,7 +23,6 @@ namespace QuaroTix
       public void send()
       {
         // statistica
-        string farmacia = data;
         try
         {
           string codice_farmacia=ZENTEFEN.WIN.LicenseData.Load().CodeToSend;
